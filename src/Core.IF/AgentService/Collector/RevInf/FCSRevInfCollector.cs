@@ -538,6 +538,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
             {
                 var cpu = this.GetCPULine(cpus, "L", index, out status);
                 WriteWriteCPUElementsCommon(writer, reader, index, cpu, status);
+                index++;
             }
 
             // side-R
