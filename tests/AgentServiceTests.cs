@@ -211,33 +211,20 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.Tests
             }
         }
 
-        [Fact]
-        public void APCSRevInfHasItsStation()
+        [Theory]
+        [InlineData("GetAPCSInfo", "APCSRevInf", "APCS")]
+        [InlineData("GetGSGWInfo", "GSGWRevInf", "GSGW")]
+        public void StationPCRevInfHasItsStation(string method, string root, string type)
         {
             using (var vp = new VPInstallation())
             {
-                vp.AddStation(262, APCS);
-                string text;
+                vp.AddStation(262, "STNF,1," + type + "0106," + type + ",1,6," + type + " comment," + type + "-A", "FREV,1,R6.09.00", "GEND,1,2026/12/01,10:00:00");
+                XElement xml;
                 IDictionary<string, string> attachments;
 
-                Assert.Equal(AgentResult.Success, Licensed().GetAPCSInfo(Arguments(1, 6), out text, out attachments));
+                Assert.Equal(AgentResult.Success, Call(Licensed(), method, Arguments(1, 6), out xml, out attachments));
 
-                AssertStation(XElement.Parse(text), "APCSRevInf", "APCS0106", "APCS", "1", "6", "APCS");
-            }
-        }
-
-        [Fact]
-        public void GSGWRevInfHasItsStation()
-        {
-            using (var vp = new VPInstallation())
-            {
-                vp.AddStation(263, "STNF,1,GSGW0107,GSGW,1,7,GSGW comment,GSGW-A", "FREV,1,R6.09.00", "GEND,1,2026/12/01,10:00:00");
-                string text;
-                IDictionary<string, string> attachments;
-
-                Assert.Equal(AgentResult.Success, Licensed().GetGSGWInfo(Arguments(1, 7), out text, out attachments));
-
-                AssertStation(XElement.Parse(text), "GSGWRevInf", "GSGW0107", "GSGW", "1", "7", "GSGW");
+                AssertStation(xml, root, type + "0106", type, "1", "6", type);
             }
         }
 
