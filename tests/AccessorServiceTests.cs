@@ -3,7 +3,6 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.Tests
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Linq;
     using System.ServiceModel;
     using System.Text;
     using System.Xml.Linq;
