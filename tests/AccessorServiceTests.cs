@@ -4,6 +4,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
     using System.Text;
     using System.Xml.Linq;
     using Welbetor.IA.iPCS.ChronusENG.CIMAccessor;
@@ -18,7 +19,9 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.Tests
     using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.AccessorService.Accessor.Result;
     using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.AgentService;
     using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService;
+    using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService.Accessor;
     using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService;
+    using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Utility;
     using Xunit;
 
     /// <summary>
@@ -112,6 +115,19 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.Tests
             }
         }
 
+        [Fact]
+        public void AfterAConnectionDropsTheAccessorReconnectsEvenWhenClosingTheOldChannelFails()
+        {
+            var factory = new DroppingProxyFactory();
+            var accessor = new CIMAgentAccessorVP("127.0.0.1", factory);
+            string xml;
+            IDictionary<string, string> attachments;
+
+            Assert.Equal(AgentResult.Success, accessor.GetHISInfo(out xml, out attachments, null));
+            Assert.Equal("<HISRevInf/>", xml);
+            Assert.Equal(2, factory.Created);
+        }
+
         /// <summary>
         /// The host's part: the add-on registered, its agent service on AgentPort and its accessor service on the next.
         /// </summary>
@@ -185,6 +201,129 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.Tests
             public string CreateErrorXml(string name, AgentResult result, string detail)
             {
                 throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>
+        /// Agent proxies of which the first has lost its connection: its call and its close fail with a communication
+        /// error while its channel is still open. The next one answers.
+        /// </summary>
+        private sealed class DroppingProxyFactory : IServiceProxyFactory<ICIMAgentServiceVP>
+        {
+            public int Created { get; private set; }
+
+            public ICIMAgentServiceVP Create(string ipAddress)
+            {
+                this.Created++;
+                return new AgentProxy(this.Created == 1);
+            }
+        }
+
+        /// <summary>
+        /// An open agent proxy that answers GetHISInfo, or fails as a dropped connection does.
+        /// </summary>
+        private sealed class AgentProxy : CommunicationObject, ICIMAgentServiceVP, IWCFHeaderRWCreator
+        {
+            private readonly bool dropped;
+
+            public AgentProxy(bool dropped)
+            {
+                this.dropped = dropped;
+                this.Open();
+            }
+
+            protected override TimeSpan DefaultCloseTimeout
+            {
+                get { return TimeSpan.FromSeconds(1); }
+            }
+
+            protected override TimeSpan DefaultOpenTimeout
+            {
+                get { return TimeSpan.FromSeconds(1); }
+            }
+
+            public AgentResult GetHISInfo(out string xml, out IDictionary<string, string> attachments)
+            {
+                this.ThrowIfDropped();
+                xml = "<HISRevInf/>";
+                attachments = new Dictionary<string, string>();
+                return AgentResult.Success;
+            }
+
+            public AgentResult GetFCSInfo(string arguments, out string xml, out IDictionary<string, string> attachments)
+            {
+                throw new NotSupportedException();
+            }
+
+            public AgentResult GetBCVInfo(string arguments, out string xml, out IDictionary<string, string> attachments)
+            {
+                throw new NotSupportedException();
+            }
+
+            public AgentResult GetAPCSInfo(string arguments, out string xml, out IDictionary<string, string> attachments)
+            {
+                throw new NotSupportedException();
+            }
+
+            public AgentResult GetGSGWInfo(string arguments, out string xml, out IDictionary<string, string> attachments)
+            {
+                throw new NotSupportedException();
+            }
+
+            public AgentResult GetWACInfo(string arguments, out string xml, out IDictionary<string, string> attachments)
+            {
+                throw new NotSupportedException();
+            }
+
+            public AgentResult GetUGSInfo(string arguments, out string xml, out IDictionary<string, string> attachments)
+            {
+                throw new NotSupportedException();
+            }
+
+            public IWCFHeaderRW CreateWCFHeaderRW(WCFInfoHolder holder = null)
+            {
+                return new WCFHeaderRW(null, holder);
+            }
+
+            protected override void OnOpen(TimeSpan timeout)
+            {
+            }
+
+            protected override void OnClose(TimeSpan timeout)
+            {
+                this.ThrowIfDropped();
+            }
+
+            protected override void OnAbort()
+            {
+            }
+
+            protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state)
+            {
+                throw new NotSupportedException();
+            }
+
+            protected override void OnEndOpen(IAsyncResult result)
+            {
+                throw new NotSupportedException();
+            }
+
+            protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state)
+            {
+                throw new NotSupportedException();
+            }
+
+            protected override void OnEndClose(IAsyncResult result)
+            {
+                throw new NotSupportedException();
+            }
+
+            private void ThrowIfDropped()
+            {
+                if (this.dropped)
+                {
+                    throw new CommunicationException("The socket connection was aborted.");
+                }
             }
         }
     }

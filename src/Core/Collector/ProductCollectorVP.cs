@@ -134,7 +134,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector
                             using (StreamReader sr = new StreamReader(fs, Encoding.Default))
                             {
                                 productRevision = sr.ReadLine();
-                                return productRevision;
+                                return productRevision ?? string.Empty;
                             }
                         }
                     }

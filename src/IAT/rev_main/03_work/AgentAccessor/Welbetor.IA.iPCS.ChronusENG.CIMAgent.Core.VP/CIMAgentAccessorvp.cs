@@ -83,7 +83,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService.Accessor
                             co.Abort();
                         }
                     }
-                    catch (ContextMarshalException)
+                    catch (CommunicationException)
                     {
                         co.Abort();
                     }

@@ -42,7 +42,14 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                 };
 
                 pro = Process.Start(pstart);
-                pro.PriorityClass = ProcessPriorityClass.Normal;
+                try
+                {
+                    pro.PriorityClass = ProcessPriorityClass.Normal;
+                }
+                catch (InvalidOperationException) when (pro.HasExited)
+                {
+                    // The tool has already finished: no priority is left to set.
+                }
                 while (!pro.WaitForExit(1000))
                 {
                     CommunicationObserver.ThrowIfChannelNotOpened();
@@ -70,6 +77,11 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
             }
             finally
             {
+                if (pro != null)
+                {
+                    pro.Dispose();
+                }
+
                 DateTime et = DateTime.Now;
                 TimeSpan span = et - st;
                 this.logger.Info(string.Format("Finish {0} {1} [{2} ms]", exePath, arguments, span.TotalMilliseconds));
