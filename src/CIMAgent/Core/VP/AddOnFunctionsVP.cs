@@ -38,15 +38,15 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP
         /// <param name="vpFactory">VP向けデータ取得ファクトリークラス</param>
         /// <param name="commonFactory">共通向けデータ取得ファクトリークラス</param>
         /// </summary>
-        public AddOnFunctionsVP(ICollectorFactoryVP vpFactory = null, ICollectorFactory commonFactory_ = null)
+        public AddOnFunctionsVP(ICollectorFactoryVP vpFactory = null, ICollectorFactory commonFactory = null)
         {
             // 指定されたインスタンスがnullの場合、独自にインスタンスを生成する。
             if (vpFactory == null) { vpFactory = new CollectorFactoryVP(); }
             this.vpFactory = vpFactory;
 
             // 指定されたインスタンスがnullの場合、独自にインスタンスを生成する。
-            if (commonFactory_ == null) { commonFactory_ = new CollectorFactory(); }
-            this.commonFactory = commonFactory_;
+            if (commonFactory == null) { commonFactory = new CollectorFactory(); }
+            this.commonFactory = commonFactory;
 
             logger = LoggerManager.Instance.GetLoggerByObject(this);
         }

@@ -109,7 +109,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
                 {
                     innerAccessor.ThrowIfClientIsNotLocal();
 
-                    this.throwIfNoIDAAccessPermission(args.GlobalADProjectID);
+                    this.ThrowIfNoIDAAccessPermission(args.GlobalADProjectID);
 
                     // Create WCF Information.
                     WCFInfoHolder holder = this.CreateWCFInfoHolder(MethodBase.GetCurrentMethod().Name);
@@ -188,7 +188,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
                 {
                     innerAccessor.ThrowIfClientIsNotLocal();
 
-                    this.throwIfNoIDAAccessPermission(args.GlobalADProjectID);
+                    this.ThrowIfNoIDAAccessPermission(args.GlobalADProjectID);
 
                     // Create WCF Information.
                     WCFInfoHolder holder = this.CreateWCFInfoHolder(MethodBase.GetCurrentMethod().Name);
@@ -261,7 +261,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
                 {
                     innerAccessor.ThrowIfClientIsNotLocal();
 
-                    this.throwIfNoIDAAccessPermission(args.GlobalADProjectID);
+                    this.ThrowIfNoIDAAccessPermission(args.GlobalADProjectID);
 
                     result = AgentResult.NormalEnd;
 
@@ -331,7 +331,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
                 {
                     innerAccessor.ThrowIfClientIsNotLocal();
 
-                    this.throwIfNoIDAAccessPermission(args.GlobalADProjectID);
+                    this.ThrowIfNoIDAAccessPermission(args.GlobalADProjectID);
 
                     // Create WCF Information.
                     WCFInfoHolder holder = this.CreateWCFInfoHolder(MethodBase.GetCurrentMethod().Name);
@@ -374,7 +374,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
         /// Throw exception if no IDA Access permission.
         /// </summary>
         /// <param name="projectId">Access project ID.</param>
-        private void throwIfNoIDAAccessPermission(GlobalADProjectID projectId)
+        private void ThrowIfNoIDAAccessPermission(GlobalADProjectID projectId)
         {
             if (!innerAccessor.HasAccessRights(projectId))
             {

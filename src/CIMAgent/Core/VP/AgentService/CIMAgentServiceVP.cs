@@ -43,7 +43,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
         /// <summary>
         /// WCF header access
         /// </summary>
-        private IWCFHeaderRW wchHeaderRW = null;
+        private IWCFHeaderRW wcfHeaderRW = null;
         /// <summary>
         /// RevInf VP revision
         /// </summary>
@@ -68,7 +68,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
 
             this.factory = factory;
             this.commonFactory = commonFactory;
-            this.wchHeaderRW = wcfHeaderRW;
+            this.wcfHeaderRW = wcfHeaderRW;
             this.logger = LoggerManager.Instance.GetLoggerByObject(this);
 
             SetRevisions(); // initialize revision and add-on revision
@@ -103,7 +103,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 } // try-catch
             } // using (MethodLogger())
         }
@@ -149,7 +149,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 }
             }
         }
@@ -183,7 +183,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 } // try-catch
             } // using(MethodLogger())
         }
@@ -218,7 +218,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 } // try-catch
             } // using(MethodLogger())
         }
@@ -252,7 +252,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 } // try-catch
             } // using(MethodLogger())
         }
@@ -287,7 +287,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 } // try-catch
             } // using(MethodLogger())
         }
@@ -321,7 +321,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
                 catch (Exception e)
                 {
                     methodLogger.Result = e.Message;
-                    return handleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
+                    return HandleException(e, MethodInfo.GetCurrentMethod().Name, out xml);
                 } // try-catch
             } // using(MethodLogger())
         }
@@ -532,9 +532,9 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
         {
             // Read Header.
             var holder = new WCFInfoHolder();
-            this.wchHeaderRW.WCFHeaderInfo = holder;
+            this.wcfHeaderRW.WCFHeaderInfo = holder;
 
-            this.wchHeaderRW.ReadHeaderToWCFHolder(methodName, true);
+            this.wcfHeaderRW.ReadHeaderToWCFHolder(methodName, true);
 
             #region 独自の戻りヘッダ。
 
@@ -551,16 +551,16 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
             #endregion のヘッダ。
 
             // Write header.
-            this.wchHeaderRW.WriteHeaderByWCFHolder(methodName);
-            return this.wchHeaderRW.WCFHeaderInfo;
+            this.wcfHeaderRW.WriteHeaderByWCFHolder(methodName);
+            return this.wcfHeaderRW.WCFHeaderInfo;
         }
 
         /// <summary>
-        /// handleException
+        /// HandleException
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        private AgentResult handleException(Exception e, string methodName, out string xml)
+        private AgentResult HandleException(Exception e, string methodName, out string xml)
         {
             AgentResult result = AgentResult.ERROR;    // Force Error
 

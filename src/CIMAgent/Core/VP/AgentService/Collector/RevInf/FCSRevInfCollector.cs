@@ -537,7 +537,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
             if (!string.IsNullOrEmpty(cpuStatusResult))
             {
                 var cpu = this.GetCPULine(cpus, "L", index, out status);
-                WriteWriteCPUElementsCommon(writer, reader, index, cpu, status);
+                WriteCPUElementsCommon(writer, reader, index, cpu, status);
                 index++;
             }
 
@@ -546,7 +546,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
             if (!string.IsNullOrEmpty(cpuStatusResult))
             {
                 var cpu = this.GetCPULine(cpus, "R", index, out status);
-                WriteWriteCPUElementsCommon(writer, reader, index, cpu, status);
+                WriteCPUElementsCommon(writer, reader, index, cpu, status);
             }
 
             // FCSが見つかったのに、CPUS情報が取れてないのは異常
@@ -561,7 +561,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
 
         }
 
-        private void WriteWriteCPUElementsCommon(ResultWriter writer, CsvReader reader, 
+        private void WriteCPUElementsCommon(ResultWriter writer, CsvReader reader, 
             int index, List<string> cpu, AgentResult status)
         {
             using (writer.WriteStartElement(Element_CPU))
@@ -717,31 +717,31 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
         /// <param name="third">4番目のフィールドの値</param>
         private void GetData(string line, ref string second, ref string third)
         {
-            var data2 = line.Split(',');
-            if (data2.Length > 2)
+            var fields = line.Split(',');
+            if (fields.Length > 2)
             {
-                second = data2[2];
+                second = fields[2];
             }
 
-            if (data2.Length > 3)
+            if (fields.Length > 3)
             {
-                third = data2[3];
+                third = fields[3];
             }
         }
 
-        private string CreateIOMKeyStr(string train, string node, string unit, string slot, string trainStr = null)
+        private string CreateIOMKeyStr(string train, string node, string unit, string slot, string type = null)
         {
             const string format = "{0},{1},{2},{3},{4}";
 
-            if (trainStr == "NIU")
+            if (type == "NIU")
             {
                 //NIU時はSlotの先頭1文字を使用する
-                return string.Format(format, train, node, unit, slot.Substring(0, 1), trainStr);
+                return string.Format(format, train, node, unit, slot.Substring(0, 1), type);
             }
 
             //Trainが1ならIOM、それ以外はIOM2
-            trainStr = (train == "1" ? "IOM":"IOM2");
-            return string.Format(format, train, node, unit, slot, trainStr);
+            type = (train == "1" ? "IOM":"IOM2");
+            return string.Format(format, train, node, unit, slot, type);
         }
 
 
