@@ -459,7 +459,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
             {
                 // Start Document
                 writer.WriteStartElement("RevInfArgument");
-                writer.WriteAttributeString("Revision", "R1.03.00");
+                writer.WriteAttributeString("Revision", AgentRevisionVP.Revision);
                 writer.WriteAttributeString("ComputerName", System.Net.Dns.GetHostName());
                 writer.WriteAttributeString("DateTime", string.Format("{0}{1}", DateTime.Now.ToString("s"), DateTime.Now.ToString("%K")));
                 writer.WriteStartElement("IO");

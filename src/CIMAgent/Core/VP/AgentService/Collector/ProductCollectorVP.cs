@@ -213,11 +213,11 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector
             RevisionData data;
             if (string.IsNullOrEmpty(revision))
             {
-                data = new RevisionData() { Type = Type, CIMRevision = "R1.03.00", IsEnableRevInf = false };
+                data = new RevisionData() { Type = Type, CIMRevision = AgentRevisionVP.Revision, IsEnableRevInf = false };
             }
             else
             {
-                data = new RevisionData() { Type = Type, Revision = revision, CIMRevision = "R1.03.00", IsEnableRevInf = IsSupportedRevInf() };
+                data = new RevisionData() { Type = Type, Revision = revision, CIMRevision = AgentRevisionVP.Revision, IsEnableRevInf = IsSupportedRevInf() };
             }
 
             RevisionsData revisions = new RevisionsData(AgentResult.Success);

@@ -586,7 +586,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                     return;
                 }
 
-                writer.WriteElementString("Type", cpu[2]);
+                writer.WriteElementString(Element_Type, cpu[2]);
                 writer.WriteElementString(Element_Style, cpu[3]);
 
                 // Rev
