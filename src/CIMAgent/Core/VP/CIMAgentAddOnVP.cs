@@ -10,8 +10,6 @@ using Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector;
 
 namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP
 {
-    using System.Net.Security;
-    using System.ServiceModel;
     using System.ServiceModel.Description;
 
     /// <summary>

@@ -639,7 +639,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
 
             holder.AddHeaderArgs(WCFInfoHolder.WCFHeader_PC_Name, PCName);
 
-            var id = System.Guid.NewGuid().ToString().ToUpper();
+            var id = Guid.NewGuid().ToString().ToUpper();
             logger.Info(string.Format(CultureInfo.InvariantCulture, "Create RequstID. Method={0}, ID={1}", methodName, id));
             holder.AddHeaderArgs(WCFInfoHolder.WCFHeader_Request_Id, id);
 

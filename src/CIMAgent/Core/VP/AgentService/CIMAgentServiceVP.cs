@@ -31,7 +31,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
         /// <summary>
         /// Logger
         /// </summary>
-        private Welbetor.IA.iPCS.ChronusENG.Log.ILogger logger = null;
+        private ILogger logger = null;
         /// <summary>
         /// Collector Factory for common
         /// </summary>
@@ -596,7 +596,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
         /// <summary>
         /// PCName
         /// </summary>
-        private static readonly string PCName = System.Environment.MachineName;
+        private static readonly string PCName = Environment.MachineName;
 
         #endregion
 

@@ -221,7 +221,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector
             }
 
             RevisionsData revisions = new RevisionsData(AgentResult.Success);
-            ((IRevisionsData)revisions).AddData(data);
+            revisions.AddData(data);
             return revisions;
         }
 

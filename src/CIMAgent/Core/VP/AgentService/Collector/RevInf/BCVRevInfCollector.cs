@@ -110,7 +110,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                 {
                     using (writer.WriteStartElement(Element_CommunicationModule))
                     {
-                        writer.WriteAttributeString(Attribute_id, cntCommModule.ToString());
+                        writer.WriteAttributeString(Attribute_id, cntCommModule);
                         cntCommModule++;
 
                         string mac1 = cpuInfo[1];
@@ -121,7 +121,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                             string.IsNullOrEmpty(mac1) && string.IsNullOrEmpty(mac2) ? AgentResult.Failed : AgentResult.Success;
 
                         // Result make Communication status.
-                        writer.WriteAttributeString(Attribute_Status, status.ToString());
+                        writer.WriteAttributeString(Attribute_Status, status);
                         if (status == AgentResult.Failed)
                         {
                             this.logger.Warn("Communicatiom Module({0}) failed.", position);

@@ -385,12 +385,10 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                 //キーは"Train,Node,Unit,Slot,Type"で構成され、ユニット非冗長化はUnit=1となる
                 var train = GetXmlValue<string>(module, "@Train", "0");
                 var node = GetXmlValue<string>(module, "@NodeNumber", "0");
-                var unit = "0";
-                var unitStr = "0";
-                unitStr = GetXmlValue<string>(module, "@UnitNumber", "NonUnit");
-                unit = unitStr == "NonUnit" ? "1" : unitStr;
+                var unitStr = GetXmlValue<string>(module, "@UnitNumber", "NonUnit");
+                var unit = unitStr == "NonUnit" ? "1" : unitStr;
 
-                var slot = "";
+                string slot;
                 if (module.Name == "NIU")
                 {
                     slot = GetXmlValue<string>(module, "@Position", "L");
@@ -435,15 +433,15 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                     }
 
                     writer.WriteElementString(Element_ModuleCategory, iom.GetValue(Identifier_ModuleCategory, 1, 2));
-                    writer.WriteElementString(Element_Train, train.ToString());
+                    writer.WriteElementString(Element_Train, train);
                     writer.WriteElementString(Element_DomainNumber, domain.ToString());
                     writer.WriteElementString(Element_StationNumber, station.ToString());
-                    writer.WriteElementString(Element_NodeNumber, iom.GetValue(Identifier_NodeNumber, 1, 2) ?? node.ToString());
+                    writer.WriteElementString(Element_NodeNumber, iom.GetValue(Identifier_NodeNumber, 1, 2) ?? node);
                     if (unitStr != "NonUnit")
                     {
-                        writer.WriteElementString(Element_UnitNumber, iom.GetValue(Identifier_UnitNumber, 1, 2) ?? unit.ToString());
+                        writer.WriteElementString(Element_UnitNumber, iom.GetValue(Identifier_UnitNumber, 1, 2) ?? unit);
                     }
-                    writer.WriteElementString(Element_SlotNumber, iom.GetValue(Identifier_SlotNumber, 1, 2) ?? slot.ToString());
+                    writer.WriteElementString(Element_SlotNumber, iom.GetValue(Identifier_SlotNumber, 1, 2) ?? slot);
 
                     //Argumentsにモジュールタイプがあればそれを優先し、なければRevInfの値を使用する
                     var moduleTypeArgument = GetXmlValue<string>(module, "@ModuleType", "");
@@ -500,9 +498,9 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                                 #endregion
                             }
 
-                            writer.WriteElementString(Element_Train, train.ToString());
-                            writer.WriteElementString(Element_NodeNumber, node.ToString());
-                            writer.WriteElementString(Element_UnitNumber, unit.ToString());
+                            writer.WriteElementString(Element_Train, train);
+                            writer.WriteElementString(Element_NodeNumber, node);
+                            writer.WriteElementString(Element_UnitNumber, unit);
 
                             writer.WriteElementString(Element_Terminal, kvp.Key);
                             writer.WriteElementString(Element_AdaptorType, ioAdapterInfo[kvp.Key][1]);
@@ -566,7 +564,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
         {
             using (writer.WriteStartElement(Element_CPU))
             {
-                writer.WriteAttributeString(Attribute_id, index.ToString());
+                writer.WriteAttributeString(Attribute_id, index);
                 writer.WriteAttributeString(Attribute_Status, status);
                 if (status == AgentResult.Unacquired)
                 {

@@ -78,14 +78,14 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                 {
                     using (writer.WriteStartElement(Element_CommunicationModule))
                     {
-                        writer.WriteAttributeString(Attribute_id, id.ToString());
+                        writer.WriteAttributeString(Attribute_id, id);
                         ++id;
 
                         string mac1 = csv[3];
                         string mac2 = csv[4];
 
                         AgentResult status = string.IsNullOrEmpty(mac1) && string.IsNullOrEmpty(mac2) ? AgentResult.Failed : AgentResult.Success;
-                        writer.WriteAttributeString(Attribute_Status, status.ToString());
+                        writer.WriteAttributeString(Attribute_Status, status);
                         if (status == AgentResult.Failed)
                         {
                             logger.Warn("Communicatiom Module({0}) failed.", position);
