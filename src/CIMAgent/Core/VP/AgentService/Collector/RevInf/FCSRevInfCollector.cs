@@ -650,7 +650,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
             string ioKey = string.Empty;
 
             //一時格納用文字列
-            var sb2 = new StringBuilder();
+            var iomContent = new StringBuilder();
 
             foreach (var line in content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -662,14 +662,14 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                     //次のノード/IO情報の開始行が来た場合、格納中のIO情報を登録する
                     if (fcsKeys.Contains(lineKeyword))
                     {
-                        ioms.Add(ioKey, sb2.ToString());
+                        ioms.Add(ioKey, iomContent.ToString());
                         ioKey = string.Empty;
-                        sb2 = new StringBuilder();
+                        iomContent = new StringBuilder();
                     }
                     else
                     {
                         //ioKeyに格納されている際は、対応中のIO情報が終わるまで、sb2にアペンド
-                        sb2.AppendLine(line);
+                        iomContent.AppendLine(line);
                         continue;
                     }
                 }
@@ -681,19 +681,19 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
                 if (line.StartsWith("NODE,"))
                 {
                     GetData(line, ref train, ref node);
-                    sb2.AppendLine(line);
+                    iomContent.AppendLine(line);
                 }
                 else if (line.StartsWith("IOST,"))
                 {
                     GetData(line, ref unit, ref slot);
                     ioKey = CreateIOMKeyStr(train, node, unit, slot);
-                    sb2.AppendLine(line);
+                    iomContent.AppendLine(line);
                 }
                 else if (line.StartsWith("NIST,"))
                 {
                     GetData(line, ref unit, ref slot);
                     ioKey = CreateIOMKeyStr(train, node, unit, slot, "NIU");
-                    sb2.AppendLine(line);
+                    iomContent.AppendLine(line);
                 }
             }
 
@@ -701,7 +701,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
             if (!string.IsNullOrEmpty(ioKey))
             {
                 //全部回った後にも登録が済んでいない場合登録する
-                ioms.Add(ioKey, sb2.ToString());
+                ioms.Add(ioKey, iomContent.ToString());
             }
 
             return sb.ToString();
@@ -751,7 +751,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
         /// <summary>
         /// 指定したRevInfが格納されているステーションタイプを判定する。
         /// </summary>
-        /// <param name="reader">FCSのRefInfを読み込むCSVReader</param>
+        /// <param name="reader">FCSのRevInfを読み込むCSVReader</param>
         /// <returns></returns>
         private bool IsFCS(CsvReader reader)
         {

@@ -107,7 +107,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
         /// <summary>
         /// 指定したRevInfが格納されているステーションタイプを判定する。
         /// </summary>
-        /// <param name="reader">GSGWのRefInfを読み込むCSVReader</param>
+        /// <param name="reader">GSGWのRevInfを読み込むCSVReader</param>
         /// <returns></returns>
         private bool IsStationPC(CsvReader reader)
         {

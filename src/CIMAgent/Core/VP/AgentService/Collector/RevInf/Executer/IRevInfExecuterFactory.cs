@@ -6,7 +6,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService.Collector.Re
     public interface IRevInfExecuterFactory
     {
         /// <summary>
-        /// Creates IRevInfExecuter instance for a BehaviorKeyHit.exe.
+        /// Creates IRevInfExecuter instance for BKHRevInf.exe.
         /// </summary>
         /// <returns>Instance of IRevInfExecuter object.</returns>
         IRevInfExecuter CreateBKHRevInfExecuter();
