@@ -389,7 +389,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
         /// </summary>
         /// <param name="revinf">Delegate.</param>
         /// <param name="name">XML name.</param>
-        /// <param name="attachments">At.</param>
+        /// <param name="attachments">Attachments.</param>
         /// <param name="data">Data.</param>
         /// <param name="holder">WCF info holder.</param>
         /// <returns>Value of HISRevInf is AgentResult.</returns>
@@ -424,7 +424,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AccessorService
         /// <param name="revinf">Delegate.</param>
         /// <param name="arguments">Argument XML.</param>
         /// <param name="name">XML name.</param>
-        /// <param name="attachments">At.</param>
+        /// <param name="attachments">Attachments.</param>
         /// <param name="data">Data.</param>
         /// <param name="holder">WCF info holder.</param>
         /// <returns>Value of StnRevInf is AgentResult.</returns>

@@ -548,7 +548,7 @@ namespace Welbetor.IA.iPCS.ChronusENG.CIMAgent.Core.VP.AgentService
 
             #endregion
 
-            #endregion のヘッダ。
+            #endregion
 
             // Write header.
             this.wcfHeaderRW.WriteHeaderByWCFHolder(methodName);
